@@ -211,7 +211,7 @@ namespace bambino
 					}
 					if (!found && m_queue.Count > 0)
 					{
-						System.Collections.IEnumerator it = m_queue.elements();
+						System.Collections.IEnumerator it = m_queue.GetEnumerator();
 						while (it.MoveNext())
 						{
 							NetworkRequest job = (NetworkRequest)it.Current;
@@ -256,7 +256,7 @@ namespace bambino
 
 					if (m_queue.Count > 0)
 					{
-						System.Collections.IEnumerator it = m_queue.elements();
+						System.Collections.IEnumerator it = m_queue.GetEnumerator();
 						while(it.MoveNext())
 						{
 

@@ -3,6 +3,7 @@
 using System;
 using bambino.common.app;
 using bambino.common.util;
+using java.lang;
 namespace bambino
 {
 	namespace network

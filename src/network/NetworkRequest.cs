@@ -3,6 +3,8 @@ using System.IO;
 using System.Text;
 using System.Threading;
 using com.sun.lwuit;
+using java.io;
+using java.util.zip;
 
 using bambino.common.app;
 using bambino.common.util;
@@ -193,12 +195,12 @@ namespace bambino.network
 		    }
         	
 		    // Schedule a clean-up
-		    Runnable runnable = new TMRunnable(CALLBACK_CANCELED, this, null);
+		    java.lang.Runnable runnable = new TMRunnable(CALLBACK_CANCELED, this, null);
 		    // Cleanup runs on its own thread so cancel() returns without waiting on blocking close
 		    // calls.
-		    Thread thread = new Thread(runnable, "NetworkRequest.cleanup");
+		    java.lang.Thread thread = new java.lang.Thread(runnable, "NetworkRequest.cleanup");
 
-            thread.Start();
+            thread.start();
 	    }
 
         public virtual void doRun(int id, Object refData)
@@ -644,11 +646,11 @@ namespace bambino.network
 
                     //get the uncompressed and compressed lengths.
                     int unCompressedLength = m_in.readInt();
-                    //ignore the compressed length
-                    m_in.readInt();
+                    //the compressed length is the size of the gzip block that follows
+                    int compressedLength = m_in.readInt();
 
                     //get the entire compressed packet
-                    sbyte[] compressedPacket = readPacketBytes(m_in, unCompressedLength);
+                    sbyte[] compressedPacket = readPacketBytes(m_in, compressedLength);
                     //decompress and set the inflated byte[] as the packet                
                     din = new DataInputStream(new GZIPInputStream(new ByteArrayInputStream(compressedPacket)));
                 } else 
