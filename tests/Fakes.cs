@@ -2,12 +2,14 @@ using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.IO.Pipelines;
 using System.Net;
 using System.Text;
 using bambino.common.app;
 using bambino.common.cell;
 using bambino.common.gps;
+using bambino.common.util;
 using bambino.network;
 using java.io;
 using Xunit;
@@ -23,6 +25,12 @@ namespace BackEnd.Tests
 		public sbyte m_state = Protocol.NETWORK_RADIO_OK;
 		public ConcurrentQueue<Connection> m_replies = new ConcurrentQueue<Connection>();
 		public BlockingCollection<Connection> m_opened = new BlockingCollection<Connection>();
+		public BlockingCollection<string> m_calls = new BlockingCollection<string>();
+		public bool m_wifiConnected, m_usingWifi;
+		public CellData m_cellData;
+		public GPSPacket m_gps;
+		public IAuthDataListener m_authListener;
+		public ILoginListener m_loginListener;
 
 		/// <summary>
 		/// Queues the server's next reply. A held reply sends its bytes and then waits for more
@@ -40,15 +48,25 @@ namespace BackEnd.Tests
 			return connection;
 		}
 
+		/// <summary>
+		/// The next call the library made to these services, as a line of text.
+		/// </summary>
+		public string call()
+		{
+			string line;
+			Assert.True(m_calls.TryTake(out line, 10000), "no call came");
+			return line;
+		}
+
 		public sbyte getNetworkState() { return m_state; }
-		public void getNetworkAuthData(IAuthDataListener listener, string user, bool retry) { }
-		public void reLogin(ILoginListener listener) { }
-		public bool isWiFiConnected() { return false; }
-		public bool isUsingWiFi() { return false; }
-		public void startUsingWiFi() { }
-		public void stopUsingWiFi() { }
-		public CellData getCellData() { return null; }
-		public GPSPacket getGPSPacket() { return null; }
+		public void getNetworkAuthData(IAuthDataListener listener, string user, bool retry) { m_authListener = listener; m_calls.Add("auth " + (user ?? "null") + " " + retry); }
+		public void reLogin(ILoginListener listener) { m_loginListener = listener; m_calls.Add("reLogin"); }
+		public bool isWiFiConnected() { return m_wifiConnected; }
+		public bool isUsingWiFi() { return m_usingWifi; }
+		public void startUsingWiFi() { m_calls.Add("startUsingWiFi"); }
+		public void stopUsingWiFi() { m_calls.Add("stopUsingWiFi"); }
+		public CellData getCellData() { return m_cellData; }
+		public GPSPacket getGPSPacket() { return m_gps; }
 
 		public IHttpConnection getHttpConnection(string url, int mode, bool timeouts)
 		{
@@ -77,13 +95,17 @@ namespace BackEnd.Tests
 
 		public void send(byte[] bytes) { m_pipe.Writer.WriteAsync(bytes).AsTask().Wait(); }
 		public void end() { m_pipe.Writer.Complete(); }
+		public void finish() { send(new Reply(0, 0, false).end().bytes()); end(); }
 
 		public void setRequestMethod(string method) { m_method = method; }
 		public void setRequestHeader(string key, string value) { m_headers[key] = value; }
 		public string getRequestProperty(string key) { string value; return m_headers.TryGetValue(key, out value) ? value : null; }
 		public Stream openOutputStream() { return m_body; }
 		public int getResponseCode() { return m_code; }
-		public Stream openInputStream() { return m_pipe.Reader.AsStream(); }
+		public Stream openInputStream() { return m_pipe.Reader.AsStream(true); }
+		/// <summary>
+		/// Ends the reply, and with it a read that waits for more.
+		/// </summary>
 		public void close() { m_closed = true; end(); }
 
 		/// <summary>
@@ -134,11 +156,14 @@ namespace BackEnd.Tests
 		private MemoryStream m_bytes = new MemoryStream();
 		private BinaryWriter m_out;
 
-		public Reply(int session = 5, int version = 0)
+		public Reply(int session = 5, int version = 0, bool header = true)
 		{
 			m_out = new BinaryWriter(m_bytes);
-			m_out.Write((byte)version);
-			m_out.Write(IPAddress.HostToNetworkOrder(session));
+			if (header)
+			{
+				m_out.Write((byte)version);
+				m_out.Write(IPAddress.HostToNetworkOrder(session));
+			}
 		}
 
 		public Reply packet(int type, byte[] data)
@@ -151,6 +176,41 @@ namespace BackEnd.Tests
 		}
 
 		public Reply packet(int type, string text) { return packet(type, Encoding.UTF8.GetBytes(text)); }
+
+		/// <summary>
+		/// An error packet: its code, then its message as Java's writeUTF writes it.
+		/// </summary>
+		public Reply error(sbyte code, string message)
+		{
+			byte[] text = Encoding.UTF8.GetBytes(message);
+			byte[] data = new byte[3 + text.Length];
+			data[0] = (byte)code;
+			data[2] = (byte)text.Length;
+			text.CopyTo(data, 3);
+			return packet(Protocol.ID_CHUNK_TYPE_ERROR, data);
+		}
+
+		/// <summary>
+		/// A compressed packet: flag 1, the lengths of the packet and of its gzip block, then the
+		/// block.
+		/// </summary>
+		public Reply gzip(int type, string text)
+		{
+			// The packet inside is type, length and data, without the flag byte.
+			byte[] inner = new Reply(0, 0, false).packet(type, text).bytes()[1..];
+			MemoryStream block = new MemoryStream();
+			using (GZipStream zip = new GZipStream(block, CompressionMode.Compress))
+			{
+				zip.Write(inner);
+			}
+			byte[] compressed = block.ToArray();
+			m_out.Write((byte)1);
+			m_out.Write(IPAddress.HostToNetworkOrder(inner.Length));
+			m_out.Write(IPAddress.HostToNetworkOrder(compressed.Length));
+			m_out.Write(compressed);
+			return this;
+		}
+
 		public Reply end() { return packet(Protocol.ID_CHUNK_TYPE_EOT, new byte[0]); }
 		public byte[] bytes() { return m_bytes.ToArray(); }
 	}
@@ -159,6 +219,7 @@ namespace BackEnd.Tests
 	{
 		public sbyte m_type;
 		public string m_text;
+		public int m_fakePackets;
 
 		public Req(string text, sbyte type = Protocol.REQUEST_LOCATION_SEARCH)
 		{
@@ -169,7 +230,16 @@ namespace BackEnd.Tests
 		public override sbyte getType() { return m_type; }
 		public override sbyte getVersion() { return 3; }
 		public override bool writeBytes(DataOutputStream dos) { dos.writeUTF(m_text); return true; }
-		public override bool writeFakeResponse(DataOutputStream dos) { return false; }
+
+		/// <summary>
+		/// Packets of type 7 that count down to 1.
+		/// </summary>
+		public override bool writeFakeResponse(DataOutputStream dos)
+		{
+			dos.writeByte(7);
+			dos.write(Utilities.GetBytes("fake " + m_fakePackets));
+			return --m_fakePackets > 0;
+		}
 	}
 
 	/// <summary>
@@ -178,6 +248,14 @@ namespace BackEnd.Tests
 	public class Listener : IResponseListener
 	{
 		public BlockingCollection<string> m_events = new BlockingCollection<string>();
+		/// <summary>
+		/// The generic listener's answer: true keeps packets from the request's own listener.
+		/// </summary>
+		public bool m_consume;
+		/// <summary>
+		/// The thread of the last callback.
+		/// </summary>
+		public string m_thread;
 
 		public string next(int seconds = 10)
 		{
@@ -188,13 +266,19 @@ namespace BackEnd.Tests
 
 		public bool responseReceived(Request request, sbyte type, sbyte[] data)
 		{
-			m_events.Add("packet " + type + " " + Encoding.UTF8.GetString((byte[])(Array)data));
-			return false;
+			add("packet " + type + " " + Encoding.UTF8.GetString((byte[])(Array)data));
+			return m_consume;
 		}
 
-		public void errorReceived(Request request, sbyte code, string message) { m_events.Add("error " + code + " " + message); }
-		public void requestCancelled(Request request, bool resend) { m_events.Add("cancelled " + resend); }
-		public void endOfResponse(Request request) { m_events.Add("end"); }
+		public void errorReceived(Request request, sbyte code, string message) { add("error " + code + " " + message); }
+		public void requestCancelled(Request request, bool resend) { add("cancelled " + resend); }
+		public void endOfResponse(Request request) { add("end"); }
+
+		private void add(string line)
+		{
+			m_thread = System.Threading.Thread.CurrentThread.Name;
+			m_events.Add(line);
+		}
 	}
 
 	/// <summary>
@@ -204,7 +288,12 @@ namespace BackEnd.Tests
 	public class NetFixture : IDisposable
 	{
 		public static Services s_services = new Services();
-		public static NetworkManager s_manager = NetworkManager.initNetworkManager(null, s_services, "http://server.test", 1, 0, true, false, false);
+		public static NetworkManager s_manager = start();
+
+		public static NetworkManager start()
+		{
+			return NetworkManager.initNetworkManager(null, s_services, "http://server.test", 1, 0, true, false, false);
+		}
 
 		public void Dispose()
 		{
@@ -215,5 +304,59 @@ namespace BackEnd.Tests
 	[CollectionDefinition("net")]
 	public class NetCollection : ICollectionFixture<NetFixture>
 	{
+	}
+
+	/// <summary>
+	/// Each test starts with the worker idle, no reply queued, and the shared state as a new
+	/// manager has it.
+	/// </summary>
+	[Collection("net")]
+	public abstract class NetTest
+	{
+		protected Services m_services = NetFixture.s_services;
+		protected NetworkManager m_manager = NetFixture.s_manager;
+		protected Listener m_listener = new Listener();
+
+		protected NetTest()
+		{
+			idle();
+			m_services.m_replies.Clear();
+			m_services.m_opened = new BlockingCollection<Connection>();
+			m_services.m_calls = new BlockingCollection<string>();
+			m_services.m_state = Protocol.NETWORK_RADIO_OK;
+			m_services.m_wifiConnected = m_services.m_usingWifi = false;
+			m_services.m_cellData = null;
+			m_services.m_gps = null;
+			m_manager.m_genericResponseListener = null;
+			m_manager.m_maxBlockingRetries = 2;
+			NetworkManager.s_sessionID = -1;
+			NetworkManager.s_sendAuthHeader = NetworkManager.s_isAuthNeeded = false;
+			NetworkManager.s_authUser = NetworkManager.s_authPass = null;
+			NetworkManager.m_support_direct_tcpip = true;
+			NetworkManager.m_urlSuffix = "";
+			NetworkRequest.m_serverURL = "http://server.test";
+			NetworkRequest.m_collectCellData = false;
+			NetworkRequest.m_cellDataCollectionInterval = -1;
+			NetworkRequest.m_prevCellDataSentTime = -1;
+			Params.USE_WIFI_WHEN_AVAILABLE = false;
+		}
+
+		/// <summary>
+		/// Sends a request to the listener of this test.
+		/// </summary>
+		protected Req send(string text, sbyte type = Protocol.REQUEST_LOCATION_SEARCH)
+		{
+			Req request = new Req(text, type);
+			m_manager.sendRequest(request, m_listener, NetworkManager.PR_USER_BLOCKING);
+			return request;
+		}
+
+		/// <summary>
+		/// Waits until no job runs.
+		/// </summary>
+		protected void idle()
+		{
+			Assert.True(System.Threading.SpinWait.SpinUntil(() => m_manager.getNumRunningThreads() == 0, 10000), "a job is still running");
+		}
 	}
 }
