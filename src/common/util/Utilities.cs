@@ -7,10 +7,7 @@ namespace bambino.common.util
 		/// </summary>
 		public static sbyte[] GetBytes(string s)
 		{
-			byte[] bytes = System.Text.Encoding.UTF8.GetBytes(s);
-			sbyte[] result = new sbyte[bytes.Length];
-			System.Buffer.BlockCopy(bytes, 0, result, 0, bytes.Length);
-			return result;
+			return System.Runtime.InteropServices.MemoryMarshal.Cast<byte, sbyte>(System.Text.Encoding.UTF8.GetBytes(s)).ToArray();
 		}
 
 		public static string Int2String(int value)
