@@ -75,12 +75,14 @@ namespace bambino
 				}
 				/// <summary>
 				/// The request whose session expired is cancelled and its error is reported to its
-				/// listener.
+				/// listener. The listener is cleared as after a login, so the held requests go on
+				/// and the next expired session starts a new re-login.
 				/// </summary>
 				public virtual void  loginFaild(Request request, sbyte code, string message)
 				{
 					m_mgr.cancelRequest(m_request, false);
 					m_responseListener.errorReceived(m_request, code, message);
+					loginOK();
 				}
 			}
 
@@ -375,7 +377,7 @@ namespace bambino
 			
 			/// <summary>
 			/// Only the first expired session starts a re-login. Later calls are ignored until
-			/// loginOK clears the listener. Their requests get no callback from here.
+			/// loginOK or loginFaild clears the listener. Their requests get no callback from here.
 			/// </summary>
 			internal virtual void  handleSessionExpired(Request request, int priority, IResponseListener listener)
 			{

@@ -80,9 +80,16 @@ namespace BackEnd.Tests
 			m_services.m_loginListener.loginFaild(request, Protocol.ERR_LOGIN_GENERAL, "no login");
 			Assert.Equal("error -40 no login", m_listener.next());
 
-			// The next login lets the cancelled request go, as cancelled.
-			m_services.m_loginListener.loginOK();
+			// The failed login lets the cancelled request go, as cancelled, and the next expired
+			// session starts a new login.
 			Assert.Equal("cancelled False", m_listener.next());
+			m_services.reply(200, new Reply().error(Protocol.ERR_GENERAL_SESSION_EXPIRED, "expired").bytes());
+			m_manager.sendRequest(request, m_listener, NetworkManager.PR_USER_BLOCKING);
+			Assert.Equal("cancelled True", m_listener.next());
+			Assert.Equal("reLogin", m_services.call());
+			m_services.reply(200, new Reply().end().bytes());
+			m_services.m_loginListener.loginOK();
+			Assert.Equal("end", m_listener.next());
 		}
 	}
 }
