@@ -64,6 +64,27 @@ namespace BackEnd.Tests
 		[Fact]
 		public void aServerThatSendsNothingTimesOut()
 		{
+			// The bytes of a packet that is still coming in keep the alarm going. The job is
+			// taken from the queue while the worker is busy, and its alarm is run at once.
+			Connection busy = m_services.reply(200, new Reply().bytes(), true);
+			send("busy");
+			m_services.m_opened.Take();
+			byte[] reply = new Reply().packet(2, "slow data").end().bytes();
+			Connection slow = m_services.reply(200, reply[..12], true);
+			send("slow");
+			NetworkRequest job = (NetworkRequest)m_manager.m_queue[0];
+			busy.finish();
+			Assert.Equal("end", m_listener.next());
+			Assert.True(System.Threading.SpinWait.SpinUntil(() => job.m_bytesReadCurrent >= 10, 10000));
+			Assert.True(job.doAlarm(0));
+			slow.send(reply[12..16]);
+			System.Threading.Thread.Sleep(500);
+			Assert.True(job.doAlarm(0));
+			slow.send(reply[16..]);
+			slow.end();
+			Assert.Equal("packet 2 slow data", m_listener.next());
+			Assert.Equal("end", m_listener.next());
+
 			Connection connection = m_services.reply(200, new byte[0], true);
 
 			send("hello");

@@ -638,16 +638,16 @@ namespace bambino.network
 		    while(!m_canceled) 
 		    {
 			    // read Response is Compressed
-			    PacketCompressed = m_in.readByte();
+			    PacketCompressed = readByte(m_in);
 		        // With flag 1 the packet is a gzip block preceded by two lengths. The packet
 		        // inside it is read from din with the same type/length layout as an uncompressed
 		        // one.
 		        if (PacketCompressed == 1) { //compressed flag 
 
                     //get the uncompressed and compressed lengths.
-                    int unCompressedLength = m_in.readInt();
+                    int unCompressedLength = readInt(m_in);
                     //the compressed length is the size of the gzip block that follows
-                    int compressedLength = m_in.readInt();
+                    int compressedLength = readInt(m_in);
 
                     //get the entire compressed packet
                     sbyte[] compressedPacket = readPacketBytes(m_in, compressedLength);
@@ -823,6 +823,7 @@ namespace bambino.network
 				    try { Thread.Sleep(100); } catch (ThreadAbortException ex) {}
 			    }
 			    read += justRead;
+			    m_bytesReadCurrent += justRead;
 		    }
 		    return result;
 	    }
