@@ -47,6 +47,7 @@ namespace bambino
 			internal IAppServices m_appServices;
 			private LoginListener m_loginListener;
 			private bool m_waitingForAuthData;
+			private bool m_stopped;
 			internal bool m_shouldSerializeCallBacks;
 			private long m_lastRequestTime;
 			private class LoginListener:ILoginListener
@@ -113,9 +114,10 @@ namespace bambino
 			[System.Runtime.CompilerServices.MethodImpl(System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
 			public static NetworkManager initNetworkManager(IResponseListener genericResponseListener, IAppServices appServices, string serverURL, int numOfTheads, int threadPriority, bool serializeCallBacks, bool collectCellData, bool invokeAPNSelectionOnError)
 			{
-				// Only the first call creates the pool. Later calls update only the listener, the
-				// URL and the flags; the thread count and priority stay as first set.
-				if (s_instance == null)
+				// Only the first call, or the first after stopNetManager, creates the pool. Later
+				// calls update only the listener, the URL and the flags; the thread count and
+				// priority stay as first set.
+				if (s_instance == null || s_instance.m_stopped)
 				{
 					s_instance = new NetworkManager(appServices, numOfTheads, threadPriority, serializeCallBacks);
 				}
@@ -161,6 +163,7 @@ namespace bambino
 
 			private void  close()
 			{
+				m_stopped = true;
 				for (int i = 0; i < m_threadPool.Length; ++i)
 				{
 					m_threadPool[i].stopThread();

@@ -115,7 +115,6 @@ namespace BackEnd.Tests
 			idle();
 
 			// A new manager for the tests that follow.
-			NetworkManager.s_instance = null;
 			NetFixture.s_manager = NetFixture.start();
 			Assert.Empty(m_listener.m_events);
 		}
