@@ -33,8 +33,10 @@ namespace bambino
 						{
 							// Dequeue and Wait run under the same lock as enqueue's Pulse, so a
 							// job added between the check and the wait still wakes this thread.
+							// m_stop is checked again under the lock, as close's PulseAll may
+							// have come before this thread took it.
 							m_job = m_owner.dequeue();
-							if (m_job == null)
+							if (m_job == null && !m_stop)
 							{
 								try
 								{
