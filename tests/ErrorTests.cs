@@ -66,14 +66,12 @@ namespace BackEnd.Tests
 		{
 			// The bytes of a packet that is still coming in keep the alarm going. The job is
 			// taken from the queue while the worker is busy, and its alarm is run at once.
-			Connection busy = m_services.reply(200, new Reply().bytes(), true);
-			send("busy");
-			m_services.m_opened.Take();
+			Connection running = busy();
 			byte[] reply = new Reply().packet(2, "slow data").end().bytes();
 			Connection slow = m_services.reply(200, reply[..12], true);
 			send("slow");
 			NetworkRequest job = (NetworkRequest)m_manager.m_queue[0];
-			busy.finish();
+			running.finish();
 			Assert.Equal("end", m_listener.next());
 			Assert.True(System.Threading.SpinWait.SpinUntil(() => job.m_bytesReadCurrent >= 10, 10000));
 			Assert.True(job.doAlarm(0));

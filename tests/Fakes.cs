@@ -352,6 +352,19 @@ namespace BackEnd.Tests
 		}
 
 		/// <summary>
+		/// Keeps the one worker busy with a request whose reply waits for more.
+		/// </summary>
+		protected Req m_busy;
+
+		protected Connection busy()
+		{
+			Connection connection = m_services.reply(200, new Reply().bytes(), true);
+			m_busy = send("busy");
+			Assert.Same(connection, m_services.m_opened.Take());
+			return connection;
+		}
+
+		/// <summary>
 		/// Waits until no job runs.
 		/// </summary>
 		protected void idle()

@@ -5,19 +5,6 @@ namespace BackEnd.Tests
 {
 	public class QueueTests : NetTest
 	{
-		/// <summary>
-		/// Keeps the one worker busy with a request whose reply waits for more.
-		/// </summary>
-		private Req m_busy;
-
-		private Connection busy()
-		{
-			Connection connection = m_services.reply(200, new Reply().bytes(), true);
-			m_busy = send("busy");
-			Assert.Same(connection, m_services.m_opened.Take());
-			return connection;
-		}
-
 		[Fact]
 		public void queuedRequestsRunHighestPriorityFirstAndEqualOnesInOrder()
 		{
