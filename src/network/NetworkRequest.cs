@@ -225,12 +225,12 @@ namespace bambino.network
         // run on network thread
 	    public virtual void process()
 	    {
-		    int timeout = 45000;
+		    int timeout = NetworkManager.USER_BLOCK_TIMEOUT;
 		    sbyte requestType = m_request.getType();
-		    // Request types 4 and 21 get a 90-second timeout instead of 45 seconds.
-		    if(requestType == 4 || requestType == 21)
+		    // Route and manual route requests get the longer route timeout.
+		    if(requestType == Protocol.REQUEST_ROUTE || requestType == Protocol.REQUEST_MANUAL_ROUTE)
 		    {
-			    timeout = 90000;
+			    timeout = NetworkManager.ROUTE_BLOCK_TIMEOUT;
 		    }
         	
 		    // The alarm is created before any network work so cleanUp, which always runs in
@@ -323,7 +323,7 @@ namespace bambino.network
 		    catch (IllegalNetworkConfiguration ex)
 		    {
 			    String message = ex.GetType().Name + ":" + ex.Message;
-			    onError(-1, message);
+			    onError(Protocol.ERROR_NETWORK, message);
 		    }
 		    catch (IOException ex)
 		    {
@@ -340,7 +340,7 @@ namespace bambino.network
 			    else
 			    {
 				    String message = ex.GetType().Name + ":" + ex.Message;
-				    handleRecoverableError(-1, message);
+				    handleRecoverableError(Protocol.ERROR_NETWORK, message);
 			    }
 		    }
 		    catch (UnauthorizedAccessException ex)
@@ -361,7 +361,7 @@ namespace bambino.network
                         msg += ": " + exceptionMesg;
                     }
 
-				    onError(-127, msg);
+				    onError(Protocol.ERROR_SECURITY_SETTINGS, msg);
 			    }
 		    }	
 		    catch (Exception ex)
@@ -381,7 +381,7 @@ namespace bambino.network
                         msg += ": " + exceptionMesg;
                     }
 
-				    onError(-2, msg);
+				    onError(Protocol.ERROR_UNEXPECTED, msg);
 			    }
 		    }
 	    	finally
@@ -493,7 +493,7 @@ namespace bambino.network
 				    found_status = true;
 				    m_hasEnded = true;
 
-				    onError((sbyte) -9, "HTTP error 406");
+				    onError(Protocol.ERROR_HTTP, "HTTP error 406");
 			    }
 			    break;
 			
@@ -502,7 +502,7 @@ namespace bambino.network
 				    found_status = true;
 				    m_hasEnded = true;
 				
-				    handleRecoverableError((sbyte) -9, "HTTP error " + status_res);
+				    handleRecoverableError(Protocol.ERROR_HTTP, "HTTP error " + status_res);
 			    }
 			    break;
 			    }
@@ -526,8 +526,7 @@ namespace bambino.network
 		    dos.writeByte(m_request.getVersion());
 		
 		    dos.writeBoolean(true);
-		    // DateTime ticks are 100 ns, so dividing by 10000 gives milliseconds.
-		    long now = DateTime.Now.Ticks / 10000;
+		    long now = DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond;
 		    // Cell data is sent at most once per m_cellDataCollectionInterval milliseconds across
 		    // all requests, because m_prevCellDataSentTime is static. A negative interval disables
 		    // it.
@@ -625,8 +624,8 @@ namespace bambino.network
 		
 		    // response header
 		    int sessionId = readInt(m_in);
-		    // Only requests of type 8 adopt the session id the server returns.
-		    if(m_request.getType() == 8)
+		    // Only login requests adopt the session id the server returns.
+		    if(m_request.getType() == Protocol.REQUEST_LOGIN)
 		    {
 			    NetworkManager.s_sessionID = sessionId;
 		    }
@@ -672,7 +671,7 @@ namespace bambino.network
                 if (m_canceled)
                     return;
 
-                if (type == 1)
+                if (type == Protocol.ID_CHUNK_TYPE_EOT)
                 {
 
                     // close connection
@@ -681,7 +680,7 @@ namespace bambino.network
                     onEndOfResponse();
                     return;
                 }
-                else if(type == 0)
+                else if(type == Protocol.ID_CHUNK_TYPE_ERROR)
                 {
                     DataInputStream err_stream = new DataInputStream(new ByteArrayInputStream(data));
                     sbyte errorCode = err_stream.readByte();
@@ -691,7 +690,7 @@ namespace bambino.network
                 }
                 else if(type == 100)
                 {
-                    onError((sbyte) -60, "chunk 100"); // 100 method is not available
+                    onError(Protocol.ERR_GENERAL_UNKNOWN, "chunk 100"); // 100 method is not available
                     return;
                 }
                 else 
@@ -871,7 +870,7 @@ namespace bambino.network
 			    cancel(false, false);
 			
 			    String msg = "Timeout";
-			    onError((sbyte) -3, msg);
+			    onError(Protocol.ERROR_TIMEOUT, msg);
 		    }
 
 		    return result;
@@ -910,9 +909,9 @@ namespace bambino.network
 	    
 	    public virtual void onError(sbyte code, String msg)
 	    {
-		    // Code -61 re-queues the request after a session refresh instead of reporting an error
-		    // to the listener.
-		    if(-61 == code)
+		    // An expired session re-queues the request after a session refresh instead of reporting
+		    // an error to the listener.
+		    if(Protocol.ERR_GENERAL_SESSION_EXPIRED == code)
 		    {
 			    cancel(true, false);
 			    NetworkManager.s_instance.handleSessionExpired(m_request, m_basePriority, m_responseListener);
@@ -931,10 +930,10 @@ namespace bambino.network
 
         private void handleRecoverableError(sbyte code, String msg)
         {
-            // Priority 50 or more is treated as blocking and retried a fixed number of times.
+            // PR_USER_BLOCKING or more is treated as blocking and retried a fixed number of times.
             // Lower priorities retry until m_timeOut milliseconds have passed since the first
             // failure.
-            if (m_basePriority >= 50)
+            if (m_basePriority >= NetworkManager.PR_USER_BLOCKING)
             {
                 // This is blocking request -> retry N times and bail
                 if (m_retryNumber == NetworkManager.s_instance.m_maxBlockingRetries)
@@ -948,7 +947,7 @@ namespace bambino.network
             }
             else // Non blocking requests
             {
-                long now = DateTime.Now.Ticks / 10000;
+                long now = DateTime.Now.Ticks / TimeSpan.TicksPerMillisecond;
                 if (m_retryStartTime < 0) // First try
                 {
                     m_retryStartTime = now;
