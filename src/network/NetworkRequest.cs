@@ -854,9 +854,8 @@ namespace bambino.network
 		    {
 			    m_bytesReadLast = m_bytesReadCurrent;
 			
-			    // Requests with base priority at or below WIFI_SSID (10) have their alarm period
-			    // reset to the manager's timeout.
-			    if(m_basePriority <= WIFI_SSID)
+			    // Background requests have their alarm period reset to the manager's timeout.
+			    if(m_basePriority <= NetworkManager.PR_BACKGROUND)
 			    {
 				   m_alarm.m_millis = NetworkManager.s_instance.m_timeOut;
 			    }
