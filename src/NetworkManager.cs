@@ -134,7 +134,6 @@ namespace bambino
 						NetworkRequest.m_serverURL = serverURL;
 					}
 				}
-				string dummy = NetworkRequest.m_serverURL;
 				NetworkRequest.m_collectCellData = collectCellData;
 				return s_instance;
 			}

@@ -57,8 +57,7 @@ namespace bambino
 							sbyte signalCode = m_owner.m_appServices.getNetworkState();
 							if (signalCode != Protocol.NETWORK_RADIO_OK)
 							{
-								string errorMessage = "Network error";
-								m_job.onError(signalCode, errorMessage);
+								m_job.onError(signalCode, "Network error");
 								processJob = false;
 							}
 							if (processJob)

@@ -235,7 +235,7 @@ namespace bambino.network
         	
 		    // The alarm is created before any network work so cleanUp, which always runs in
 		    // finally, can cancel it.
-		    m_alarm = IncaTimer.setAlarm(null, (IAlarmWaiter)this, timeout);
+		    m_alarm = IncaTimer.setAlarm(null, this, timeout);
 
 		    try
 		    {
@@ -348,8 +348,7 @@ namespace bambino.network
 			    if(!m_canceled)
 			    {
 
-                    String msg = "";
-                    msg = "NetworkRequest.process() exception: ";
+                    String msg = "NetworkRequest.process() exception: ";
                     String exceptionMesg = ex.Message;
 
                     if (exceptionMesg == null || exceptionMesg.Length == 0)
@@ -368,8 +367,7 @@ namespace bambino.network
 		    {
 			    if(!m_canceled)
 			    {
-                    String msg = "";
-                    msg = "NetworkRequest.process() exception: ";
+                    String msg = "NetworkRequest.process() exception: ";
                     String exceptionMesg = ex.Message;
 
                     if (exceptionMesg == null || exceptionMesg.Length == 0)
@@ -806,7 +804,7 @@ namespace bambino.network
 			    {
 				    // The size is capped at length, so the array returned always holds exactly
 				    // length bytes. The long arithmetic keeps the doubling from overflowing int.
-				    sbyte[] grown = new sbyte[(int)System.Math.Min((long)length, (long)result.Length * 2)];
+				    sbyte[] grown = new sbyte[(int)System.Math.Min(length, (long)result.Length * 2)];
 				    Array.Copy(result, grown, read);
 				    result = grown;
 			    }
@@ -868,8 +866,7 @@ namespace bambino.network
 			    // report a second error.
 			    cancel(false, false);
 			
-			    String msg = "Timeout";
-			    onError(Protocol.ERROR_TIMEOUT, msg);
+			    onError(Protocol.ERROR_TIMEOUT, "Timeout");
 		    }
 
 		    return result;
@@ -880,7 +877,7 @@ namespace bambino.network
 		    if(m_responseListener != null)
 		    {
 			    m_callBackType = CALLBACK_CANCELED;
-                notifyCallBack((java.lang.Runnable)this);
+                notifyCallBack(this);
 		    }
 	    }
 	    
@@ -893,7 +890,7 @@ namespace bambino.network
 			    m_callBackType = CALLBACK_RESPONSE;
 			    m_responseType = type;
 			    m_responseData = data;
-                notifyCallBack((java.lang.Runnable)this);
+                notifyCallBack(this);
 		    }
 	    }
 	    
@@ -902,7 +899,7 @@ namespace bambino.network
 		    if(m_responseListener != null)
 		    {
 			    m_callBackType = CALLBACK_END;
-                notifyCallBack((java.lang.Runnable)this);
+                notifyCallBack(this);
 		    }
 	    }
 	    
@@ -922,7 +919,7 @@ namespace bambino.network
 				    m_callBackType = CALLBACK_ERROR;
 				    m_errorCode = code;
 				    m_errorMsg = msg;
-                    notifyCallBack((java.lang.Runnable)this);
+                    notifyCallBack(this);
 			    }
 		    }
 	    }
