@@ -99,29 +99,27 @@ namespace bambino.network
 
         static NetworkRequest()
         {
-            {
-			    // This fills the 64-entry standard Base64 alphabet in order: A-Z, a-z, 0-9, '+',
-			    // '/'. Base64Encode indexes it with six-bit values.
-			    s_mapping = new char[0x40];
-			    int i = 0;
+            // This fills the 64-entry standard Base64 alphabet in order: A-Z, a-z, 0-9, '+',
+            // '/'. Base64Encode indexes it with six-bit values.
+            s_mapping = new char[0x40];
+            int i = 0;
 
-                for (char c = 'A'; c <= 'Z'; ++c)
-                {
-                    s_mapping[i++] = c;
-                }
-                
-                for (char c = 'a'; c <= 'z'; ++c)
-                {
-                    s_mapping[i++] = c;
-                }
-                
-                for (char c = '0'; c <= '9'; ++c)
-                {
-                    s_mapping[i++] = c;
-                }
-                s_mapping[i++] = '+';
-                s_mapping[i++] = '/';
+            for (char c = 'A'; c <= 'Z'; ++c)
+            {
+                s_mapping[i++] = c;
             }
+            
+            for (char c = 'a'; c <= 'z'; ++c)
+            {
+                s_mapping[i++] = c;
+            }
+            
+            for (char c = '0'; c <= '9'; ++c)
+            {
+                s_mapping[i++] = c;
+            }
+            s_mapping[i++] = '+';
+            s_mapping[i++] = '/';
         }
 
         internal NetworkRequest(IAppServices appServices, Request request, IResponseListener responseListener, int priority)
@@ -970,18 +968,16 @@ namespace bambino.network
 		    int outCount = (byteCount * 4 + 2) / 3;
 		    // The array length is rounded up to whole four-character groups, which standard Base64
 		    // padding requires.
-		    int lineBreaks = (byteCount + 2) / 3 * 4;
-		    char[] result = new char[lineBreaks];
+		    int paddedCount = (byteCount + 2) / 3 * 4;
+		    char[] result = new char[paddedCount];
 		    int i = 0, count = 0;
 		    for (; i < byteCount; ) {
 			    int byte1 = @in[i++] & 0xFF;
 			    int byte2 = i < byteCount? @in[i++] & 0xFF: 0;
 			    int byte3 = i < byteCount? @in[i++] & 0xFF: 0;
-			    // The masks after each shift are wider than the shifted value, so each index still
-			    // falls in the 0..63 range of s_mapping.
-			    int c1 = byte1 >> 2 & 0x3FFFFFFF;
-			    int c2 = (byte1 & 3) << 4 | byte2 >> 4 & 0xFFFFFFF;
-			    int c3 = (byte2 & 15) << 2 | byte3 >> 6 & 0x3FFFFFF;
+			    int c1 = byte1 >> 2;
+			    int c2 = (byte1 & 3) << 4 | byte2 >> 4;
+			    int c3 = (byte2 & 15) << 2 | byte3 >> 6;
 			    int c4 = byte3 & 63;
 			    result[count++] = s_mapping[c1];
 			    result[count++] = s_mapping[c2];
